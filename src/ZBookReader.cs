@@ -53,13 +53,10 @@ namespace bookreader
 				ControlStyles.UserPaint |
 				ControlStyles.DoubleBuffer |
 				ControlStyles.ResizeRedraw, true);
-			// Opaque skips background erasing. Paint covers the whole client area itself with the
-			// wash above.
-			SetStyle(ControlStyles.Opaque, true);
 
 			//This changes to the background picture
-			if(File.Exists(Application.StartupPath + "\\background2.JPG"))
-                bmp = new Bitmap(Application.StartupPath + "\\background2.JPG");
+			if(File.Exists(Path.Combine(Application.StartupPath, "background2.JPG")))
+                bmp = new Bitmap(Path.Combine(Application.StartupPath, "background2.JPG"));
 		}
 
 		/// <summary> 
@@ -148,8 +145,7 @@ namespace bookreader
             
             // Measures the size of the words
             Graphics g = this.CreateGraphics();
-            // Throws if words is null, so SetText has to be called before this.
-            for(int i = 0; i < words.Length; i++)
+            for(int i = 0; words != null && i < words.Length; i++)
             {
                 words[i].wordSize = g.MeasureString(words[i].wordName, this.wordFont);
             }
@@ -159,9 +155,8 @@ namespace bookreader
 
         public void SetText(string bodyText)
         {
-            // Only one pass is made, so three or more spaces in a row still leave doubled spaces.
-            // Those produce empty words that are measured and take up one gap each.
-            bodyText = bodyText.Replace("  ", " ");
+            // Every run of spaces is collapsed to one, so no empty words are made.
+            while (bodyText.Contains("  ")) bodyText = bodyText.Replace("  ", " ");
             bodyText = bodyText.Trim();
             bodyText = bodyText.TrimStart();
             bodyText = bodyText.TrimEnd();
@@ -286,11 +281,14 @@ namespace bookreader
                     bool enabled = true;
                     // Range is the laid-out height plus two lines of slack minus the visible
                     // height. For example, last y = 400, FontHeight = 16, Height = 176 gives 400 +
-                    // 32 - 176 = 256; zero or below means the text fits and the bar is disabled.
+                    // 32 - 176 = 256; zero or below means the text fits, the bar is disabled and
+                    // the range goes back to 0.
                     int newMaximum = (int)y + FontHeight * 2 - Height;
                     if (newMaximum <= 0)
                     {
                         enabled = false;
+                        vScrollBar1.Value = 0;
+                        vScrollBar1.Maximum = 0;
                     }
                     else
                     {

@@ -81,7 +81,7 @@ namespace bookreader.Tests
 		[Fact]
 		public void SetTextCollapsesSpacesAndLaysWordsOutFromTheMargin()
 		{
-			ZBookReader reader = Reader(600, "  In  the beginning ");
+			ZBookReader reader = Reader(600, "  In  the   beginning ");
 
 			Assert.Equal(new[] { "In", "the", "beginning" }, reader.words.Select(w => w.wordName));
 			Font bold = Bold(reader);
@@ -119,8 +119,15 @@ namespace bookreader.Tests
 			int lastY = (int)reader.words[reader.words.Length - 1].y;
 			Assert.Equal(lastY + reader.Font.Height * 2 - reader.Height, reader.vScrollBar1.Maximum);
 
+			// Text that fits after scrolled text puts the range back to 0, so it shows and the wheel
+			// cannot scroll it away.
+			reader.vScrollBar1.Value = 200;
 			reader.SetText("Short text.");
 			Assert.False(reader.vScrollBar1.Enabled);
+			Assert.Equal(0, reader.vScrollBar1.Value);
+			Assert.Equal(0, reader.vScrollBar1.Maximum);
+			reader.ZBookReader_MouseWheel(reader, new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
+			Assert.Equal(0, reader.vScrollBar1.Value);
 		}
 
 		[Fact]
@@ -185,6 +192,20 @@ namespace bookreader.Tests
 		}
 
 		[Fact]
+		public void PaintingErasesTheBackgroundUnderTheWash()
+		{
+			ZBookReader reader = Reader(200, Passage);
+			using (Bitmap bitmap = new Bitmap(reader.Width, reader.Height))
+			{
+				reader.DrawToBitmap(bitmap, reader.ClientRectangle);
+				// Below the text, the white BackColor under the half-transparent black wash: opaque grey.
+				Color below = bitmap.GetPixel(reader.Width / 2, reader.Height - 2);
+				Assert.Equal(255, below.A);
+				Assert.InRange(below.R, 100, 160);
+			}
+		}
+
+		[Fact]
 		public void MousePressIsTrackedForTheLeftButtonOnly()
 		{
 			ZBookReader reader = Reader(200, Passage);
@@ -215,7 +236,11 @@ namespace bookreader.Tests
 		[Fact]
 		public void InitFontsMeasuresAndLaysOutAgainInTheNewFont()
 		{
-			ZBookReader reader = Reader(300, Passage);
+			// A host may set Font and call InitFonts before it sets any text.
+			ZBookReader reader = new ZBookReader();
+			reader.Size = new Size(300, 176);
+			reader.InitFonts();
+			reader.SetText(Passage);
 			float before = reader.words[0].w;
 
 			reader.Font = new Font(reader.Font.FontFamily, 16);
