@@ -141,6 +141,7 @@ namespace bookreader
 		{
             // The bold font is built from the control's current Font, so this must run again after
             // Font changes. calcWords and Paint both use wordFont and need this to have run first.
+            if (wordFont != null) wordFont.Dispose();
             wordFont = new System.Drawing.Font(Font.Name, Font.Size, System.Drawing.FontStyle.Bold);
             
             // Measures the size of the words
@@ -149,6 +150,7 @@ namespace bookreader
             {
                 words[i].wordSize = g.MeasureString(words[i].wordName, this.wordFont);
             }
+            g.Dispose();
             // Layout depends on the measured widths, so it has to follow the measuring loop.
             calcWords();
 		}
@@ -311,7 +313,8 @@ namespace bookreader
             if (bmp != null) e.Graphics.DrawImageUnscaled(bmp, 0, 0);
             // A half-transparent black wash dims the background picture so the text stays
             // readable. It is painted even when no picture is loaded.
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(125, Color.Black)), 0, 0, Width, Height);
+            using (SolidBrush washBrush = new SolidBrush(Color.FromArgb(125, Color.Black)))
+                e.Graphics.FillRectangle(washBrush, 0, 0, Width, Height);
             
             int backAlpha = (int)(this.BackColor.R * 0.9f);
             int backBeta = (int)(this.BackColor.G * 0.9f);
@@ -341,6 +344,8 @@ namespace bookreader
                     }
                 }
             }
+            backBrush1.Dispose();
+            wordBrush1.Dispose();
 		}
 
         private void vScrollBar1_Scroll(object sender, ScrollEventArgs e)
