@@ -316,10 +316,10 @@ namespace bookreader
             using (SolidBrush washBrush = new SolidBrush(Color.FromArgb(125, Color.Black)))
                 e.Graphics.FillRectangle(washBrush, 0, 0, Width, Height);
             
-            int backAlpha = (int)(this.BackColor.R * 0.9f);
-            int backBeta = (int)(this.BackColor.G * 0.9f);
-            int backGamma = (int)(this.BackColor.B * 0.9f);
-            SolidBrush backBrush1 = new SolidBrush(Color.FromArgb(backAlpha, backBeta, backGamma));
+            int backRed = (int)(this.BackColor.R * 0.9f);
+            int backGreen = (int)(this.BackColor.G * 0.9f);
+            int backBlue = (int)(this.BackColor.B * 0.9f);
+            SolidBrush backBrush1 = new SolidBrush(Color.FromArgb(backRed, backGreen, backBlue));
             SolidBrush wordBrush1 = new SolidBrush(this.ForeColor);
             if (words != null)
             {
