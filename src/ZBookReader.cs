@@ -231,7 +231,6 @@ namespace bookreader
         }
         public void calcWords()
         {
-            int scrollBarValue = vScrollBar1.Value;
             int textMarginX = 3;
             int textMarginY = 3;
             int gap = 1;
@@ -243,7 +242,6 @@ namespace bookreader
                 {
                     float x = textMarginX;
                     float y = textMarginY;
-                    System.Drawing.Font fd = Font;
                     for (int n = 0; n < words.Length; n++)
                     {
                         // A word spelled as the two characters backslash and n forces a line
@@ -253,8 +251,6 @@ namespace bookreader
                         {
                             x = textMarginX;
                             y = y + wordFont.Height;
-                            // calc absl Y
-                            float AbslY = y - 1 - scrollBarValue;
                             words[n].x = x;
                             words[n].y = y;
                             words[n].w = 0;
@@ -271,8 +267,6 @@ namespace bookreader
                                 x = textMarginX;
                                 y = y + wordFont.Height;
                             }
-                            // calc absl Y
-                            float AbslY = y - 1 - scrollBarValue;
                             words[n].x = x;
                             words[n].y = y;
                             words[n].w = w;
